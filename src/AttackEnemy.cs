@@ -1,0 +1,16 @@
+using UnityEngine;
+
+public class AttackEnemy : EnemyBase
+{
+    // Start is called before the first frame update
+    public override void Start()
+    {
+        base.Start();
+    }
+
+    // Update is called once per frame
+    public override void Update()
+    {
+        base.Update();
+    }
+}

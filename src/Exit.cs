@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class Exit : MonoBehaviour
+{
+    public void QuitGame()
+    {
+        Application.Quit();
+    }
+
+}
