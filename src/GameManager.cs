@@ -185,6 +185,7 @@ public class GameManager : Singleton<GameManager>
     {
         for (int i = 0; i < enemyPool.childCount; i++)
         {
+            enemyPool.GetChild(i).gameObject.SetActive(flag);
         }
     }
     /// <summary>

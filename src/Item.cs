@@ -64,7 +64,7 @@ public class Item : MonoBehaviour
             ++i;
             // The collider is scaled to cover all the characters plus one extra gap. For example,
             // 4 characters with an offset of 0.5 gives a scale of 2.5.
-            m_colliderAnchor.localScale = new Vector3(i * m_textOffset, 1, 1);
+            m_colliderAnchor.localScale = new Vector3((i + 1) * m_textOffset, 1, 1);
         }
         else
         {

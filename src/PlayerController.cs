@@ -206,6 +206,7 @@ public class PlayerController : MonoBehaviour, IDamageable
     public void SetGenerate(bool flag)
     {
         canGenerate = flag;
+        GameManager.Instance.CanGenItem = canGenerate;
     }
     public void SetEnemyAct(bool flag)
     {

@@ -1,0 +1,8 @@
+/// <summary>
+/// 敌人状态
+/// </summary>
+public enum EnemyState
+{
+    Move,
+    Attack,
+}
