@@ -103,7 +103,11 @@ public class Host
         var method = type.GetMethods().First(m => m.Name == target.Substring(dot + 1) && m.GetParameters().Length == args.Length);
         var values = method.GetParameters().Select((p, i) => Convert.ChangeType(args[i], p.ParameterType, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
         if (found == null) Console.WriteLine($"no {type.Name} in {Scenes.Current}");
-        else Engine.Frame(() => method.Invoke(found, values));
+        else Engine.Frame(() =>
+        {
+            var result = method.Invoke(found, values);
+            if (method.ReturnType != typeof(void)) Console.WriteLine(result);
+        });
     }
 
     public static string Status()
@@ -121,7 +125,7 @@ public class Host
             $"gas={(gas != null && gas.gasList != null ? string.Join(",", gas.gasList.GroupBy(g => g).Select(g => g.Key + "x" + g.Count())) + " cur=" + gas.curGasType : "-")}",
             $"depth={(manager != null ? manager.meterDepthText.text : "-")} clip={(audio != null && audio.clip != null ? audio.clip.name : "-")}",
             $"kills={(manager != null ? manager.KillFishNum : 0)} enemies={GameObject.FindGameObjectsWithTag("Enemy").Length}",
-            $"gaming={(manager != null && manager.IsGaming)}",
+            $"gaming={(manager != null && manager.IsGaming)} player={(manager != null ? manager.curPlayer : "-")}",
             $"scheme={(player != null ? player.GetComponent<PlayerInput>().currentControlScheme : "-")} cursor={Cursor.lockState}",
             $"dialogue={(dialogue != null && dialogue.gameObject.activeSelf ? "\"" + dialogue.GetChild(0).GetComponent<Text>().text + "\"" : "-")}");
     }

@@ -332,7 +332,7 @@ public static class Scenes
         (boss.Maxhp, boss.depth, boss.Speed, boss.rotationSpeed) = (200, -30, 5, 360);
         boss.hitFeedback = Feedback(bossObj);
 
-        var emitter = Add<BubbleEmitter>(Obj("BubbleEmitter", null, 5, -52));
+        var emitter = Add<BubbleEmitter>(Obj("BubbleEmitter", null, 5, -56));
         emitter.spawnPoint = emitter.transform;
         emitter.deltaTime = 3;
         emitter.deltaDeltaTime = 1;
