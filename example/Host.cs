@@ -1,8 +1,6 @@
 // The engine's part of the start: runs frames at 60 a second, hands typed input to the game, prints its state.
 using System;
 using System.Linq;
-using System.Reflection;
-using TMPro;
 using UnityEngine;
 using UnityEngine.InputSystem;
 using UnityEngine.SceneManagement;
@@ -75,11 +73,11 @@ public class Host
         Action pressed = null;
         switch (button)
         {
-            case "start": if (Find<MenuPanel>() is MenuPanel m && m != null) pressed = m.OnStartGameButtonDown; break;
-            case "exit": if (Find<MenuPanel>() is MenuPanel e && e != null) pressed = e.OnExitGameButtonDown; break;
-            case "confirm": if (Find<LoginPanel>() is LoginPanel l && l != null) pressed = l.OnConfirmButton; break;
+            case "start": if (Find<MenuPanel>() is MenuPanel m) pressed = m.OnStartGameButtonDown; break;
+            case "exit": if (Find<MenuPanel>() is MenuPanel e) pressed = e.OnExitGameButtonDown; break;
+            case "confirm": if (Find<LoginPanel>() is LoginPanel l) pressed = l.OnConfirmButton; break;
             case "play":
-                if (Find<StartGamePanel>() is StartGamePanel s && s != null)
+                if (Find<StartGamePanel>() is StartGamePanel s)
                     pressed = () =>
                     {
                         s.OnStartGameButtonDown();
@@ -87,7 +85,7 @@ public class Host
                         Find<PlayerController>().SetGenerate(true);
                     };
                 break;
-            case "quit": if (Find<Exit>() is Exit q && q != null) pressed = q.QuitGame; break;
+            case "quit": if (Find<Exit>() is Exit q) pressed = q.QuitGame; break;
         }
         if (pressed == null) Console.WriteLine($"no button '{button}' in {Scenes.Current}");
         else Engine.Frame(pressed);

@@ -9,8 +9,7 @@ namespace UnityEngine
     {
         public float orthographicSize = 5;
 
-        public static Camera main => Engine.LiveObjects().Where(g => g.activeInHierarchy)
-            .Select(g => g.GetComponent<Camera>()).FirstOrDefault(c => c != null && c.enabled);
+        public static Camera main => Engine.ActiveComponents().OfType<Camera>().FirstOrDefault(c => c.enabled);
 
         /// <summary>Orthographic: the view is 2 x orthographicSize high and as wide as the screen's aspect.</summary>
         public Vector3 WorldToScreenPoint(Vector3 position)

@@ -38,7 +38,7 @@ namespace UnityEngine
         public static T FindObjectOfType<T>() where T : Object => FindObjectsOfType<T>().FirstOrDefault();
         /// <summary>Host side: every live component of that type on an active object.</summary>
         public static T[] FindObjectsOfType<T>() where T : Object =>
-            Engine.LiveObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.components).OfType<T>().Where(c => !c.destroyed).ToArray();
+            Engine.ActiveComponents().OfType<T>().ToArray();
     }
 
     public sealed class GameObject : Object

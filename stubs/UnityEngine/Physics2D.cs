@@ -145,7 +145,7 @@ namespace UnityEngine
         internal static readonly Dictionary<(Collider2D, Collider2D), bool> contacts = new Dictionary<(Collider2D, Collider2D), bool>();
 
         private static IEnumerable<T> Live<T>() where T : Component =>
-            Engine.LiveObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.components).OfType<T>().Where(c => !(c is Behaviour b) || b.enabled);
+            Engine.ActiveComponents().OfType<T>().Where(c => !(c is Behaviour b) || b.enabled);
 
         private static bool Overlap(Collider2D a, Collider2D b)
         {
