@@ -119,7 +119,7 @@ public class Host
         return string.Join(" ",
             $"scene={Scenes.Current}",
             $"pos={(player != null ? ((Vector2)player.transform.position).ToString() : "-")}",
-            $"hp={(manager != null ? manager.hpbar.CurHp + "/" + manager.hpbar.MaxHp : "-")}",
+            $"hp={(manager != null ? manager.hpbar.CurHp + "/" + manager.hpbar.MaxHp : "-")} bar={(manager == null ? "-" : (manager.hpbar.greenBar.activeSelf ? "green" : "") + (manager.hpbar.redBar.activeSelf ? "red" : ""))}",
             $"gas={(gas != null && gas.gasList != null ? string.Join(",", gas.gasList.GroupBy(g => g).Select(g => g.Key + "x" + g.Count())) + " cur=" + gas.curGasType : "-")}",
             $"depth={(manager != null ? manager.meterDepthText.text : "-")} clip={(audio != null && audio.clip != null ? audio.clip.name : "-")}",
             $"kills={(manager != null ? manager.KillFishNum : 0)} enemies={GameObject.FindGameObjectsWithTag("Enemy").Length}",

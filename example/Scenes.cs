@@ -287,6 +287,7 @@ public static class Scenes
         }
         hp.greenBar = Obj("GreenBar", hpObj.transform);
         hp.redBar = Obj("RedBar", hpObj.transform);
+        hp.redBar.SetActive(false);
         hp.text = Add<TextMeshProUGUI>(Obj("KillText", hpObj.transform));
         manager.hpbar = hp;
         var gasObj = Obj("GasInfo", hud.transform);

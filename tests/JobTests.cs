@@ -207,7 +207,7 @@ public class JobTests : Game
         Sea(false);
         Run("wait 6");
         Assert.Null(Find<Item>());
-        Run("click play", "wait 5.1");
+        Run("click play", "call GameManager.EnemyAct false", "wait 5.1");
         var item = Find<Item>();
         var billBoard = item.transform.GetChild(0);
         var word = string.Concat(Enumerable.Range(0, billBoard.childCount).Select(i => billBoard.GetChild(i).GetComponent<TextMesh>().text));
@@ -220,8 +220,12 @@ public class JobTests : Game
         Assert.True(Player.dialo.gameObject.activeSelf);
         Run("wait 1.5");
         Assert.False(Player.dialo.gameObject.activeSelf);
-        Run("wait 13.5");
-        Assert.True(item == null);
+        var over = Spawn(Manager.itemList[0], Player.transform.position.x - 1, Player.transform.position.y);
+        Run("wait 0.1");
+        Assert.Equal(0, over.transform.GetChild(0).childCount);
+        Assert.True(Player.dialo.gameObject.activeSelf);
+        Run("wait 13.4");
+        Assert.True(item == null && over != null);
     }
 
     [Fact]
