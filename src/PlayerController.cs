@@ -71,6 +71,7 @@ public class PlayerController : MonoBehaviour, IDamageable
     private bool _isDeath;
 
     public Transform dialo;
+    private Coroutine _dialoCoroutine;
     void Start()
     {
         rb = GetComponent<Rigidbody2D>();
@@ -532,13 +533,12 @@ public class PlayerController : MonoBehaviour, IDamageable
 
     public void SetDialo(string t)
     {
-        // This stops every coroutine on this component, including a running rumble or death
-        // sequence, not only the previous hide timer.
-        StopAllCoroutines();
+        // Only the previous hide timer is stopped; a running rumble or death sequence goes on.
+        if (_dialoCoroutine != null) StopCoroutine(_dialoCoroutine);
         dialo.gameObject.SetActive(true);
         // The text must sit on a Text component of the first child.
         dialo.GetChild(0).GetComponent<Text>().text = t;
-        StartCoroutine(SetDialoIE(1.5f));
+        _dialoCoroutine = StartCoroutine(SetDialoIE(1.5f));
     }
 
     public IEnumerator SetDialoIE(float timer)

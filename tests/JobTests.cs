@@ -192,7 +192,7 @@ public class JobTests : Game
         Run("wait 0.1");
         Assert.Empty(All<EnemyBase>());
         Assert.True(Player.animator.GetBool("isDeath"));
-        Run("wait 2.8");
+        Run("call PlayerController.SetDialo 海螺壳", "wait 2.8");
         Assert.Equal("GameSea", Scenes.Current);
         Run("wait 0.2");
         Assert.Equal("Menu", Scenes.Current);
@@ -205,9 +205,9 @@ public class JobTests : Game
     public void Items_AppearAfterPlay_SpellText_TouchShowsDescription()
     {
         Sea(false);
-        Run("wait 6");
+        Run("call PlayerController.SetEnemyAct false", "wait 6");
         Assert.Null(Find<Item>());
-        Run("click play", "call GameManager.EnemyAct false", "wait 5.1");
+        Run("click play", "wait 5.1");
         var item = Find<Item>();
         var billBoard = item.transform.GetChild(0);
         var word = string.Concat(Enumerable.Range(0, billBoard.childCount).Select(i => billBoard.GetChild(i).GetComponent<TextMesh>().text));

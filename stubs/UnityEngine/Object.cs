@@ -141,6 +141,7 @@ namespace UnityEngine
     public class MonoBehaviour : Behaviour
     {
         public Coroutine StartCoroutine(IEnumerator routine) => Engine.StartCoroutine(this, routine);
+        public void StopCoroutine(Coroutine routine) => routine.stopped = true;
         public void StopAllCoroutines()
         {
             foreach (var co in Engine.coroutines.Where(c => c.owner == this)) co.stopped = true;
