@@ -16,6 +16,10 @@ public class Blink : MonoBehaviour
 
     public void StartBlink()
     {
+        // A blink still running is stopped and its original color put back, so the tint is not
+        // saved as the original.
+        StopAllCoroutines();
+        if (m != null) m.color = pc;
         m = renderer.material;
         c = m.color;
         pc = c;

@@ -87,6 +87,7 @@ public class Boss : MonoBehaviour
 
     private void OnCollisionEnter2D(Collision2D other)
     {
+        if (Curhp <= 0) { return; }
         if (other.gameObject.layer == LayerMask.NameToLayer("Player"))
         {
             other.transform.root.GetComponent<PlayerController>().TakeDamage(30);
@@ -94,6 +95,7 @@ public class Boss : MonoBehaviour
     }
     private void OnCollisionStay2D(Collision2D other)
     {
+        if (Curhp <= 0) { return; }
         if (AT)
         {
             if (other.gameObject.layer == LayerMask.NameToLayer("Player"))
@@ -111,6 +113,7 @@ public class Boss : MonoBehaviour
 
     public void TakeDamage(float  hp)
     {
+        if (Curhp <= 0) { return; }
         UpdateHp(hp);
         if(hitFeedback!=null)
             hitFeedback.PlayFeedbacks();

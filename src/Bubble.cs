@@ -25,7 +25,7 @@ public class Bubble : MonoBehaviour
         maxScale = initScale * maxScaleMag;
         rb.gravityScale = 0;
         this.GetComponent<SpriteRenderer>().color = Singleton<GameManager>.Instance.GasMap[gasType].Color;
-        DOVirtual.DelayedCall(5, () => Destroy(this.gameObject));
+        DOVirtual.DelayedCall(5, () => { if (this) Destroy(this.gameObject); });
     }
     private void Update()
     {

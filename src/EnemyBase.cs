@@ -248,6 +248,7 @@ public class EnemyBase : MonoBehaviour
 
     public void TakeDamage(float hp)
     {
+        if (CurHp <= 0) { return; }
         UpdateHp(hp);
         if (hitFeedback != null)
             hitFeedback.PlayFeedbacks();

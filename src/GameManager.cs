@@ -239,8 +239,7 @@ public class GameManager : Singleton<GameManager>
     /// </summary>
     public void SetDepthText(float depth)
     {
-        // Depth values that exactly equal depth1, depth2 or depth3 match no earlier branch and
-        // fall through to clip 3.
+        // A depth that exactly equals depth1, depth2 or depth3 belongs to the deeper band.
         if (depth > depth1)
         {
             // Each branch replays only when the band changes, so calling this every frame does not
@@ -252,7 +251,7 @@ public class GameManager : Singleton<GameManager>
             }
             
         }
-        else if (depth < depth1 && depth > depth2)
+        else if (depth <= depth1 && depth > depth2)
         {
            
             if (curClipId != 1)
@@ -261,7 +260,7 @@ public class GameManager : Singleton<GameManager>
                 PlayAudio(curClipId);
             }
         }
-        else if (depth < depth2 && depth > depth3)
+        else if (depth <= depth2 && depth > depth3)
         {
 
             if (curClipId != 2)

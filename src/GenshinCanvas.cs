@@ -56,7 +56,7 @@ public class GenshinCanvas : MonoBehaviour
         float allTime = timer;
         while (timer >= 0)
         {
-            yield return new WaitForSeconds(Time.deltaTime);
+            yield return null;
             timer -= Time.deltaTime;
             rawImage.color = new Vector4(
                 rawImage.color.r,

@@ -57,8 +57,8 @@ public class PlayerController : MonoBehaviour, IDamageable
     public int maxHp = 10;
     private int curHp = 0;
     /// <summary>
-    /// These arrays hold whichever devices were current when the component was created; a device
-    /// connected later is not in them.
+    /// KM holds the devices that were current when the component was created; Xbox takes the
+    /// current pad at each switch, so a pad connected later is used.
     /// </summary>
     public InputDevice[] KM = new InputDevice[] { Keyboard.current, Mouse.current };
     public InputDevice[] Xbox = new InputDevice[] { Gamepad.current };
@@ -158,7 +158,7 @@ public class PlayerController : MonoBehaviour, IDamageable
         if (!GameManager.Instance.UseXbox && GameManager.Instance.IsGaming)
         { PlayerInput.SwitchCurrentControlScheme("Keyboard", KM); }
         else if (GameManager.Instance.UseXbox && GameManager.Instance.IsGaming)
-        { PlayerInput.SwitchCurrentControlScheme("Xbox", Xbox); }
+        { Xbox[0] = Gamepad.current; PlayerInput.SwitchCurrentControlScheme("Xbox", Xbox); }
 
         // Outside gameplay the Keyboard scheme and a free cursor are forced.
         if (PlayerInput.currentControlScheme == "Xbox" && GameManager.Instance.IsGaming)
@@ -438,8 +438,9 @@ public class PlayerController : MonoBehaviour, IDamageable
                     chargingFeedBack.StopFeedbacks();
                     chargingAttackFeedBackSound.PlayFeedbacks();
                     var curgas = GameManager.Instance.GasMap[curGasType];
-                    // With defaults, held 1.5 s: (1.5-0.2)/1.5*(50-20) = 26 extra damage.
-                    float extraDamage = ( _chargingTimer - chargeThreshold) / maxCargingTime * (maxChargingAttackPower - simpleShootPower);
+                    // With defaults, held 1.5 s: (1.5-0.2)/1.5*(50-20) = 26 extra damage; holding longer
+                    // adds no more.
+                    float extraDamage = ( Mathf.Clamp(_chargingTimer, 0, maxCargingTime) - chargeThreshold) / maxCargingTime * (maxChargingAttackPower - simpleShootPower);
                     _holdingBullet.GetComponent<BulletBubble>().StartFly(curgas.speed, curgas.damage + extraDamage);
                     _holdingBullet.GetComponent<BulletBubble>().SetColor(GameManager.Instance.GasMap[curGasType].Color);
                     playerGasInfo.RemoveGas();

@@ -42,6 +42,8 @@ namespace UnityEngine.InputSystem
 
         public bool SwitchCurrentControlScheme(string controlScheme, params InputDevice[] devices)
         {
+            // Pairing fails for a device that isn't there, so the scheme is not switched.
+            if (System.Array.IndexOf(devices, null) >= 0) throw new System.ArgumentNullException(nameof(devices));
             currentControlScheme = controlScheme;
             this.devices = devices;
             return true;

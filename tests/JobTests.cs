@@ -236,6 +236,7 @@ public class JobTests : Game
         Assert.Equal("Xbox", Player.GetComponent<PlayerInput>().currentControlScheme);
         Assert.Equal(CursorLockMode.Locked, Cursor.lockState);
         Player.TakeDamage(1);
+        Player.SetDialo("A");
         Assert.Equal(0.5f, Gamepad.current.lowFrequency);
         Assert.False(Gamepad.current.hapticsPaused);
         Run("wait 0.2");

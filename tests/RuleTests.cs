@@ -43,6 +43,9 @@ public class RuleTests : Game
         // (1 - 0.2) / 1.5 x (50 - 20) = 16, within a frame's charge.
         Assert.InRange(charged.attactPower - Manager.GasMap[GasType.O2].damage, 15.4f, 16.6f);
         Assert.True(charged.transform.localScale.x > 0.6f);
+        Run("wait 0.3", "shoot on", "wait 4", "shoot off", "wait 0.05");
+        // Held past maxCargingTime, the extra stays at (1.5 - 0.2) / 1.5 x (50 - 20) = 26.
+        Assert.InRange(All<BulletBubble>().Max(b => b.attactPower) - Manager.GasMap[GasType.O2].damage, 25.9f, 26.1f);
     }
 
     [Fact]
@@ -90,15 +93,16 @@ public class RuleTests : Game
     }
 
     [Fact]
-    public void DepthBands_BoundaryFallsToDeepest_ClipStartsOnlyOnChange()
+    public void DepthBands_BoundaryBelongsToDeeperBand_ClipStartsOnlyOnChange()
     {
         Sea(false);
         Run("call PlayerController.SetControl false");
         var audio = Manager.GetComponent<AudioSource>();
-        foreach (var depth in new[] { Manager.depth1, Manager.depth2, Manager.depth3 })
+        var bounds = new[] { Manager.depth1, Manager.depth2, Manager.depth3 };
+        for (int i = 0; i < bounds.Length; i++)
         {
-            Manager.SetDepthText(depth);
-            Assert.Equal(3, Manager.curClipId);
+            Manager.SetDepthText(bounds[i]);
+            Assert.Equal(i + 1, Manager.curClipId);
         }
         Manager.SetDepthText(-10);
         Assert.Equal(1, Manager.curClipId);
