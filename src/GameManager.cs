@@ -131,11 +131,11 @@ public class GameManager : Singleton<GameManager>
         return GameObject.FindGameObjectWithTag("Player");
     }
     // 获取摄像机视野大小
-    public Vector2 GetCemaraSize()
+    public Vector2 GetCameraSize()
     {
         // Both axes use orthographicSize, which is half the view height, so the spawn area is a
         // square and does not follow the screen aspect ratio.
-        return  Camera.main.orthographicSize * new Vector2(1,1); ;
+        return  Camera.main.orthographicSize * Vector2.one;
     }
 
     /// <summary>
@@ -155,8 +155,8 @@ public class GameManager : Singleton<GameManager>
         {
             return;
         }
-        var goj = Instantiate(obj);
-        goj.transform.position = pos;
+        var enemy = Instantiate(obj);
+        enemy.transform.position = pos;
         
     }
 
@@ -172,13 +172,13 @@ public class GameManager : Singleton<GameManager>
             return;
         }
         // Random.Range with int arguments excludes the upper bound, so every index is valid.
-        var goj = Instantiate(itemList[UnityEngine.Random.Range(0, itemList.Count)]);
-        goj.transform.eulerAngles = new Vector3(0, 0, UnityEngine.Random.Range(0f, 360f));
-        var x = UnityEngine.Random.Range(-GetCemaraSize().x, GetCemaraSize().x);
-        var y = UnityEngine.Random.Range(-GetCemaraSize().y, GetCemaraSize().y);
+        var item = Instantiate(itemList[UnityEngine.Random.Range(0, itemList.Count)]);
+        item.transform.eulerAngles = new Vector3(0, 0, UnityEngine.Random.Range(0f, 360f));
+        var x = UnityEngine.Random.Range(-GetCameraSize().x, GetCameraSize().x);
+        var y = UnityEngine.Random.Range(-GetCameraSize().y, GetCameraSize().y);
         // z = 2 is added to the camera position, placing the item relative to the camera's depth;
         // the x/y offset keeps it inside the camera square.
-        goj.transform.position = new Vector3(x, y,2) + Camera.main.transform.position;
+        item.transform.position = new Vector3(x, y,2) + Camera.main.transform.position;
     }
 
     public  void EnemyAct(bool flag)
@@ -285,17 +285,16 @@ public class GameManager : Singleton<GameManager>
     // 播放指定序号的音乐
     public void PlayAudio(int index)
     {
-        StartCoroutine(Plllll(index));
+        StartCoroutine(PlayAudioIE(index));
        
 
     }
 
-    IEnumerator Plllll(int index)
+    IEnumerator PlayAudioIE(int index)
     {
         // Only the local targetVolume falls, by 0.05 per step, so AudioSource.volume is never
         // changed. This is only a delay of about 20 steps when volume is 1.
-        var sourceVolume = AudioSource.volume;
-        float targetVolume = sourceVolume;
+        float targetVolume = AudioSource.volume;
 
         while (targetVolume > 0)
         {
@@ -318,10 +317,10 @@ public class GameManager : Singleton<GameManager>
         var obj = ObjectPool.Instance.GetObject(bubbleBoomObj);
         obj.transform.position = pos;
         obj.GetComponent<Animator>().Play("BubbleBoom");
-        StartCoroutine(DestrotyThis(obj, 1));
+        StartCoroutine(PushObjectByTimeIE(obj, 1));
     }
 
-    public IEnumerator DestrotyThis(GameObject obj, float time)
+    public IEnumerator PushObjectByTimeIE(GameObject obj, float time)
     {
         yield return new WaitForSeconds(time);
         ObjectPool.Instance.PushObject(obj);
