@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using TigerForge;
 using UnityEngine;
 using UnityEngine.InputSystem;
-using UnityEngine.SocialPlatforms.Impl;
 using UnityEngine.UI;
 
 /// <summary>
@@ -222,15 +221,15 @@ public class PlayerController : MonoBehaviour, IDamageable
         if (scroll == 0) return;
         if (scroll > 0)
         {
-            var _playerGas = FindObjectOfType<PlayerGasInfo>();
-            if (_playerGas != null)
-                _playerGas.ChooseNextGas();
+            var playerGas = FindObjectOfType<PlayerGasInfo>();
+            if (playerGas != null)
+                playerGas.ChooseNextGas();
         }
         else
         {
-            var _playerGas = FindObjectOfType<PlayerGasInfo>();
-            if (_playerGas != null)
-                _playerGas.ChooseLastGas();
+            var playerGas = FindObjectOfType<PlayerGasInfo>();
+            if (playerGas != null)
+                playerGas.ChooseLastGas();
         }
    
         Debug.Log(scroll);
@@ -318,33 +317,33 @@ public class PlayerController : MonoBehaviour, IDamageable
     }
     public void LookAt2D() //看向鼠标
     {
-        Vector2 tmp = Vector2.one;
+        Vector2 lookDirection = Vector2.one;
         // Under Keyboard, rotate is the mouse screen position. Under Xbox, it is the stick. Any
         // other scheme keeps (1,1), which aims at 45°.
         if (PlayerInput.currentControlScheme == "Keyboard")
         {
-            tmp = (input.rotate -
+            lookDirection = (input.rotate -
             (Vector2)Camera.main.WorldToScreenPoint(pointer.position))
             .normalized;
         }
         else if (PlayerInput.currentControlScheme == "Xbox")
         {
-            tmp = input.rotate.normalized;
+            lookDirection = input.rotate.normalized;
         }
 
 
 
         // An idle stick or the mouse exactly on the pointer leaves the last aim.
-        if (tmp.magnitude == 0)
+        if (lookDirection.magnitude == 0)
             return;
 
         //计算角度
-        float angle = Mathf.Atan2(tmp.y, tmp.x) * Mathf.Rad2Deg;
+        float angle = Mathf.Atan2(lookDirection.y, lookDirection.x) * Mathf.Rad2Deg;
         //应用角度
         pointer.rotation = Quaternion.Euler(new Vector3(0f, 0f, angle - 90));
     }
 
-    private Vector3 GerDirection()
+    private Vector3 GetDirection()
     {
         Vector2 shootDirection = Vector2.one;
         if (PlayerInput.currentControlScheme == "Keyboard")
@@ -389,11 +388,11 @@ public class PlayerController : MonoBehaviour, IDamageable
                     if (_holdingBullet == null)
                     {
                         _holdingBullet = ObjectPool.Instance.GetObject(bulletPrefab);
-                        _holdingBullet.GetComponent<BulletBubble>().Initialize(shootPoint.position, GerDirection());
+                        _holdingBullet.GetComponent<BulletBubble>().Initialize(shootPoint.position, GetDirection());
                     }
                     else
                     {
-                        _holdingBullet.GetComponent<BulletBubble>().SetPositionDirection(shootPoint.position, GerDirection());
+                        _holdingBullet.GetComponent<BulletBubble>().SetPositionDirection(shootPoint.position, GetDirection());
 
                         if (_chargingTimer >= maxCargingTime)
                         {
@@ -425,10 +424,10 @@ public class PlayerController : MonoBehaviour, IDamageable
                     GasType curGasType = playerGasInfo.curGasType;
                     attackFeedBack.PlayFeedbacks();
                     var curgas = GameManager.Instance.GasMap[curGasType];
-                    var tmp = ObjectPool.Instance.GetObject(bulletPrefab);
-                    tmp.GetComponent<BulletBubble>().Initialize(shootPoint.position, GerDirection());
-                    tmp.GetComponent<BulletBubble>().StartFly(curgas.speed,curgas.damage);
-                    tmp.GetComponent<BulletBubble>().SetColor(GameManager.Instance.GasMap[curGasType].Color);
+                    var bullet = ObjectPool.Instance.GetObject(bulletPrefab);
+                    bullet.GetComponent<BulletBubble>().Initialize(shootPoint.position, GetDirection());
+                    bullet.GetComponent<BulletBubble>().StartFly(curgas.speed,curgas.damage);
+                    bullet.GetComponent<BulletBubble>().SetColor(GameManager.Instance.GasMap[curGasType].Color);
                     playerGasInfo.RemoveGas();
                     _curBulletTimer = 0;
                 }
@@ -451,7 +450,7 @@ public class PlayerController : MonoBehaviour, IDamageable
                 else{
                     if (_holdingBullet)
                     {
-                        Destroy(_holdingBullet.gameObject);
+                        Destroy(_holdingBullet);
                         _holdingBullet = null;
                     }
                     _curBulletTimer = 0;
