@@ -8,9 +8,9 @@ public class Blink : MonoBehaviour
     /// The material is cloned per renderer, so other users of the shared material do not blink.
     /// </summary>
     public  Renderer renderer;
-    private Material m;
-    private Color c;
-    private Color pc;
+    private Material material;
+    private Color color;
+    private Color originalColor;
     public AnimationCurve curve;
     public float duration;
 
@@ -19,27 +19,27 @@ public class Blink : MonoBehaviour
         // A blink still running is stopped and its original color put back, so the tint is not
         // saved as the original.
         StopAllCoroutines();
-        if (m != null) m.color = pc;
-        m = renderer.material;
-        c = m.color;
-        pc = c;
-        StartCoroutine(helper(duration));
+        if (material != null) material.color = originalColor;
+        material = renderer.material;
+        color = material.color;
+        originalColor = color;
+        StartCoroutine(BlinkIE(duration));
         
     }
 
-    IEnumerator helper(float duration)
+    IEnumerator BlinkIE(float duration)
     {
         float timer = 0;
         // Red is held at 1 while green and blue follow the curve, which gives a red tint; the
         // original color is restored at the end.
-        c.r = 1;
+        color.r = 1;
         while(timer < duration)
         {
-            c.g = c.b = curve.Evaluate(timer / duration);
-            m.color = c;
+            color.g = color.b = curve.Evaluate(timer / duration);
+            material.color = color;
             timer += Time.deltaTime;
             yield return null;
         }
-        m.color = pc;
+        material.color = originalColor;
     }
 }
