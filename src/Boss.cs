@@ -106,15 +106,15 @@ public class Boss : MonoBehaviour
         }
     }
 
-    public void UpdateHp(float hp)
+    public void UpdateHp(float damage)
     {
-        Curhp = Mathf.Clamp(Curhp - hp, 0, Maxhp);
+        Curhp = Mathf.Clamp(Curhp - damage, 0, Maxhp);
     }
 
-    public void TakeDamage(float  hp)
+    public void TakeDamage(float  damage)
     {
         if (Curhp <= 0) { return; }
-        UpdateHp(hp);
+        UpdateHp(damage);
         if(hitFeedback!=null)
             hitFeedback.PlayFeedbacks();
         if (Curhp<=0)

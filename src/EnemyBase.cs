@@ -175,8 +175,8 @@ public class EnemyBase : MonoBehaviour
         EnemySprite.localEulerAngles = new Vector3(0, 0, _curForward);
 
         //加速度移动
-        float ve = (_curForward + 180) * Mathf.Deg2Rad;
-        var dir = new Vector2(Mathf.Cos(ve), Mathf.Sin(ve)).normalized;
+        float rad = (_curForward + 180) * Mathf.Deg2Rad;
+        var dir = new Vector2(Mathf.Cos(rad), Mathf.Sin(rad)).normalized;
         Vector2 tempV = moveSpeed * (IsRunning ? runMulti : 1) * dir;
         tempV = Vector2.Lerp(Rb.velocity, tempV, 0.2f);
 
@@ -198,9 +198,9 @@ public class EnemyBase : MonoBehaviour
         }
     }
 
-    public void UpdateHp(float hp)
+    public void UpdateHp(float damage)
     {
-        CurHp = Mathf.Clamp(CurHp - hp, 0, MaxHp);
+        CurHp = Mathf.Clamp(CurHp - damage, 0, MaxHp);
     }
 
     private Vector2 GetRandomPos()
@@ -246,10 +246,10 @@ public class EnemyBase : MonoBehaviour
         }
     }
 
-    public void TakeDamage(float hp)
+    public void TakeDamage(float damage)
     {
         if (CurHp <= 0) { return; }
-        UpdateHp(hp);
+        UpdateHp(damage);
         if (hitFeedback != null)
             hitFeedback.PlayFeedbacks();
         if (CurHp <= 0)
