@@ -48,7 +48,7 @@ public class Item : MonoBehaviour
     {
         // When the item points left, the characters are laid out in reverse order and turned 180
         // degrees, so the text still reads left to right.
-        if(Vector3.Dot(new Vector3(1,0,0), transform.right) > 0)
+        if(Vector3.Dot(Vector3.right, transform.right) > 0)
         {
             int i = -1;
             foreach(var word in m_text)

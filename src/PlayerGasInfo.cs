@@ -91,7 +91,7 @@ public class PlayerGasInfo : MonoBehaviour
             }
             else
             {
-                int start_i = index;
+                int startIndex = index;
                 do
                 {
                     if (this.gasList[index] != curGasType)
@@ -100,7 +100,7 @@ public class PlayerGasInfo : MonoBehaviour
                         break;
                     }
                     index = (index + 1) % this.gasList.Count;
-                } while (start_i != index);
+                } while (startIndex != index);
                 // Whether or not the loop found a different gas, the result is read again from the
                 // final index.
                 nextGasType = this.gasList[index];
@@ -142,7 +142,7 @@ public class PlayerGasInfo : MonoBehaviour
             }
             else
             {
-                int start_i = index;
+                int startIndex = index;
                 do
                 {
                     if (this.gasList[index] != curGasType)
@@ -153,7 +153,7 @@ public class PlayerGasInfo : MonoBehaviour
                     // Adding Count before taking the modulo keeps the index from going negative.
                     // For example, with index 0 and Count 4: (0+4-1)%4 = 3.
                     index = (index + this.gasList.Count - 1) % this.gasList.Count;
-                } while (start_i != index);
+                } while (startIndex != index);
                 nextGasType = this.gasList[index];
             }
 
