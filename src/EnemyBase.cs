@@ -131,7 +131,7 @@ public class EnemyBase : MonoBehaviour
                     //如果检测的时候没有碰到阻挡物 那么就直接前往
                     if (tempHit.collider == null)
                     {
-                        _targetPos = _target.transform.position;
+                        _targetPos = _target.position;
                     }
                     else
                     {

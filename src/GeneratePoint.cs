@@ -37,7 +37,7 @@ public class GeneratePoint : MonoBehaviour
 
     public void GenerateOne()
     {
-        var tempDis = Vector2.Distance(transform.position, Target.transform.position);
+        var tempDis = Vector2.Distance(transform.position, Target.position);
         if (EnemyList == null || EnemyList.Count == 0)
         {
             return;

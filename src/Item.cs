@@ -85,7 +85,7 @@ public class Item : MonoBehaviour
     public virtual void OnCollision(Collider2D collision)
     {
         if (collision.tag.Equals("Player")){
-            Debug.Log($"item效果触发！(同时清除文字:{m_billBoard.transform.childCount})");
+            Debug.Log($"item效果触发！(同时清除文字:{m_billBoard.childCount})");
             // Children are removed from the back, because unparenting changes the child indices.
             for (int i = m_billBoard.childCount - 1; i >= 0; i--)
             {

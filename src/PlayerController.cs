@@ -200,7 +200,7 @@ public class PlayerController : MonoBehaviour, IDamageable
         UpdateDepthText();
     }
     public void SetAnimatorMove() {
-        animator.SetBool("isDown", sprite.transform.up.y < 0f);
+        animator.SetBool("isDown", sprite.up.y < 0f);
 
     }
     public void SetGenerate(bool flag)
